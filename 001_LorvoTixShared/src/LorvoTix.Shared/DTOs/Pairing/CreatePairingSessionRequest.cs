@@ -1,0 +1,3 @@
+namespace LorvoTix.Shared.DTOs.Pairing;
+
+public record CreatePairingSessionRequest(string MachineId, string PlayerVersion);

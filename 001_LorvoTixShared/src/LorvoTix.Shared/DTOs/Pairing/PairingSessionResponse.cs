@@ -1,0 +1,3 @@
+namespace LorvoTix.Shared.DTOs.Pairing;
+
+public record PairingSessionResponse(string PairingCode, DateTime ExpiresAt);

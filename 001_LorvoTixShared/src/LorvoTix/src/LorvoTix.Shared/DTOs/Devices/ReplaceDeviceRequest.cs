@@ -1,0 +1,3 @@
+namespace LorvoTix.Shared.DTOs.Devices;
+
+public record ReplaceDeviceRequest(string PairingCode);

@@ -1,0 +1,16 @@
+using LorvoTix.Shared.Enums;
+
+namespace LorvoTix.Shared.DTOs.Devices;
+
+public record UpdateDeviceRequest(
+    string Name,
+    string? Location,
+    string? Description,
+    int? DefaultImageDurationSeconds = null,
+    ScreenOrientation Orientation = ScreenOrientation.Landscape,
+    bool MuteAudio = false,
+    bool PowerScheduleEnabled = false,
+    int? PowerOnMinutes = null,
+    int? PowerOffMinutes = null,
+    int PowerDays = 0b1111110,
+    string? PowerTimeZoneId = null);

@@ -1,0 +1,15 @@
+namespace LorvoTix.Shared.DTOs.Media;
+
+using LorvoTix.Shared.Enums;
+
+public record UpdateMediaNameRequest(
+    string OriginalFileName
+);
+
+public record UploadMediaResponse(
+    System.Guid MediaId,
+    string OriginalFileName,
+    MediaType MediaType,
+    long SizeBytes,
+    string Checksum
+);
