@@ -138,7 +138,7 @@ static class PlaylistCache
             return JsonAppCache.Load<LorvoTix.Shared.DTOs.Weather.WeatherDto>(ConfigService.WeatherDir, city) != null ? item : null;
         }
 
-        if (item.MediaType == MediaType.LotteryResults)
+        if (item.MediaType == MediaType.Lottery)
         {
             var board = JsonAppCache.Load<LorvoTix.Shared.DTOs.Lottery.LotteryBoardDto>(ConfigService.LotteryDir, "br");
             return board?.Games.Count > 0 ? item : null;
@@ -147,7 +147,7 @@ static class PlaylistCache
         return File.Exists(item.LocalPath) && new FileInfo(item.LocalPath).Length > 0 ? item : null;
     }
 
-    private static string ResolveTopic(LocalMediaItem item, string fallback = "general", string prefix = "news:")
+    internal static string ResolveTopic(LocalMediaItem item, string fallback = "general", string prefix = "news:")
     {
         if (!string.IsNullOrWhiteSpace(item.AppTopic)) return item.AppTopic.Trim();
         return item.LocalPath.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? item.LocalPath[prefix.Length..] : fallback;

@@ -1,0 +1,6 @@
+namespace LorvoTix.Shared.Entities;
+
+public class Tenant
+{
+    public Guid Id { get; set; }
+}
