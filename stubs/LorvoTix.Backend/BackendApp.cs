@@ -38,10 +38,10 @@ public static class BackendApp
             return File.Exists(path) ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), ContentJson) : default;
         }
 
-        IResult Raw(string relative, string contentType = "application/json")
+        IResult Raw(string relative)
         {
             var path = Path.Combine(content, relative);
-            return File.Exists(path) ? Results.File(path, contentType) : Results.NotFound();
+            return File.Exists(path) ? Results.File(path, "application/json") : Results.NotFound();
         }
 
         string? MediaFile(Guid id)
