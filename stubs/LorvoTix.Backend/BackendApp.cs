@@ -62,12 +62,14 @@ public static class BackendApp
             };
         }
 
+        // A versão só depende dos ids em exibição: o heartbeat não precisa ler as mídias.
+        int Version(ManifestResponse? file) => file == null ? 0 : MediaPlaybackWindow.ComputePlaylistVersion(file.Version,
+            file.Items.Where(i => MediaPlaybackWindow.IsPlayableNow(i.StartsAt, i.EndsAt)).Select(i => i.MediaId));
+
         ManifestResponse Manifest()
         {
-            if (Read<ManifestResponse>("manifest.json") is not { } file) return new(0, []);
-            var items = file.Items.Select(Fill).ToList();
-            var playable = items.Where(i => MediaPlaybackWindow.IsPlayableNow(i.StartsAt, i.EndsAt)).Select(i => i.MediaId);
-            return new(MediaPlaybackWindow.ComputePlaylistVersion(file.Version, playable), items);
+            var file = Read<ManifestResponse>("manifest.json");
+            return new(Version(file), file?.Items.Select(Fill).ToList() ?? []);
         }
 
         app.MapPost("api/player/pairing-sessions", (CreatePairingSessionRequest req) =>
@@ -124,7 +126,7 @@ public static class BackendApp
             app.Logger.LogInformation("Heartbeat {DeviceId}: {State}, mídia {MediaId}, manifesto v{Version}",
                 req.DeviceId, req.PlayerState, req.CurrentMediaId, req.LocalManifestVersion);
             var device = Read<UpdateDeviceRequest>("device.json") ?? new UpdateDeviceRequest("TV", null, null);
-            return new HeartbeatResponse(DateTime.UtcNow, Manifest().Version, device.MuteAudio,
+            return new HeartbeatResponse(DateTime.UtcNow, Version(Read<ManifestResponse>("manifest.json")), device.MuteAudio,
                 device.DefaultImageDurationSeconds, device.PowerScheduleEnabled, device.PowerOnMinutes,
                 device.PowerOffMinutes, device.PowerDays, device.PowerTimeZoneId);
         });
