@@ -135,11 +135,12 @@ public class PlayerRunnerTests : IClassFixture<StandInFixture>
               "current": { "temperature": {{temperature}}, "humidity": 60, "windKmh": 8, "code": 0, "description": "Céu limpo", "icon": "sun" },
               "daily": [] }
             """);
-        Weather(23);
-        _standIn.Write("lottery.json", """
+        void Lottery() => _standIn.Write("lottery.json", """
             { "fetchedAtUtc": "2026-12-10T12:00:00Z", "games": [ { "gameKey": "megasena", "gameLabel": "Mega-Sena",
               "contest": 2900, "drawDate": "09/12/2026", "numbers": ["04", "15", "23", "37", "41", "58"] } ] }
             """);
+        Weather(23);
+        Lottery();
         _standIn.Write("manifest.json", $$"""
             { "version": 1, "items": [ { "mediaId": "{{Guid.NewGuid()}}", "fileName": "Informações", "mediaType": "Playlist", "sortOrder": 0,
               "children": [
@@ -158,6 +159,27 @@ public class PlayerRunnerTests : IClassFixture<StandInFixture>
         await runner.RefreshLiveAppsAsync();
         await runner.ShowNextAsync();
         Assert.True(WasLogged("18°C, Céu limpo"));
+
+        // Caches vazios: a tela fica em branco; a próxima busca dos apps volta a exibir, mesmo sem versão nova.
+        Directory.Delete(ConfigService.WeatherDir, true);
+        Directory.Delete(ConfigService.LotteryDir, true);
+        Assert.Null(await runner.ShowNextAsync());
+        await runner.RefreshLiveAppsAsync();
+        await runner.ShowNextAsync();
+        Assert.Equal(PlayerState.Playing, runner.State);
+
+        // Sincronizou sem dados ao vivo: a fila fica vazia só até a próxima busca dos apps.
+        Directory.Delete(ConfigService.WeatherDir, true);
+        Directory.Delete(ConfigService.LotteryDir, true);
+        Directory.Delete(Path.Combine(_standIn.Content, "weather"), true);
+        File.Delete(Path.Combine(_standIn.Content, "lottery.json"));
+        await runner.SyncAsync();
+        Assert.Null(await runner.ShowNextAsync());
+        Weather(18);
+        Lottery();
+        await runner.RefreshLiveAppsAsync();
+        await runner.ShowNextAsync();
+        Assert.Equal(PlayerState.Playing, runner.State);
     }
 
     [Fact]

@@ -186,6 +186,9 @@ sealed class PlayerRunner(PlayerConfig config, ApiClientService api)
                 JsonAppCache.Save(ConfigService.LotteryDir, "br", lottery);
             }
         }
+        // Caches novos: a tela volta a tentar o que tinha pulado ou deixado fora da fila.
+        _skipped = 0;
+        if (_queue.IsEmpty) _queue.Reset(PlaylistCache.Load().Where(i => i.IsPlayableNow()).ToList());
     }
 
     /// <summary>
