@@ -133,9 +133,11 @@ sealed class PlayerRunner(PlayerConfig config, ApiClientService api)
         _items = items;
         await RefreshLiveAppsAsync();
         PlaylistCache.Save(manifest.Version, items);
-        _queue.Reset(PlaylistCache.Load().Where(i => i.IsPlayableNow()).ToList());
-        _skipped = 0;
+        ResetQueue();
     }
+
+    /// <summary>Fila a partir da grade em cache: só o que tem arquivo ou cache ao vivo e está na janela agora.</summary>
+    private void ResetQueue() => _queue.Reset(PlaylistCache.Load().Where(i => i.IsPlayableNow()).ToList());
 
     private async Task<LocalMediaItem> ToLocalAsync(ManifestItemDto dto, HashSet<(Guid, string)> known)
     {
@@ -188,7 +190,7 @@ sealed class PlayerRunner(PlayerConfig config, ApiClientService api)
         }
         // Caches novos: a tela volta a tentar o que tinha pulado ou deixado fora da fila.
         _skipped = 0;
-        if (_queue.IsEmpty) _queue.Reset(PlaylistCache.Load().Where(i => i.IsPlayableNow()).ToList());
+        if (_queue.IsEmpty) ResetQueue();
     }
 
     /// <summary>
