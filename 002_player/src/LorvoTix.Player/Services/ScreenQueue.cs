@@ -53,7 +53,7 @@ sealed class ScreenQueue
 
         _slots = slots;
         _slotIndex = 0;
-        LeaveFolder(advanceSlot: false);
+        LeavePlaylist(advanceSlot: false);
     }
 
     /// <summary>Item a exibir AGORA — o filho certo se o slot for playlist (FEAT-11).</summary>
@@ -74,7 +74,7 @@ sealed class ScreenQueue
             }
 
             // O "aleatória" sorteia a ORDEM a cada passada, nunca o item (nunca-seguidos).
-            EnsureInsideFolder(slot, children.Count);
+            EnsureInsidePlaylist(slot, children.Count);
             var pos = _shuffleOrder.Count > 0 ? _shuffleOrder[_childIndex] : _childIndex;
             return pos >= 0 && pos < children.Count ? children[pos] : children[0];
         }
@@ -104,7 +104,7 @@ sealed class ScreenQueue
             return;
         }
 
-        EnsureInsideFolder(slot, children.Count);
+        EnsureInsidePlaylist(slot, children.Count);
         _childIndex++;
         if (_childIndex >= children.Count) NextSlot();         // passada da playlist concluída
     }
@@ -112,7 +112,7 @@ sealed class ScreenQueue
     /// <summary>Entra na playlist deste slot NA PRIMEIRA VEZ de cada passada — é o que
     /// materializa a ordem aleatória, sorteada uma vez e respeitada até a playlist virar
     /// um slot de novo (a passada seguinte sorteia outra).</summary>
-    private void EnsureInsideFolder(LocalMediaItem slot, int childCount)
+    private void EnsureInsidePlaylist(LocalMediaItem slot, int childCount)
     {
         if (_childIndex >= 0) return;
         _childIndex = 0;
@@ -121,9 +121,9 @@ sealed class ScreenQueue
             _shuffleOrder = Enumerable.Range(0, childCount).OrderBy(_ => Random.Shared.Next()).ToList();
     }
 
-    private void NextSlot() => LeaveFolder(advanceSlot: true);
+    private void NextSlot() => LeavePlaylist(advanceSlot: true);
 
-    private void LeaveFolder(bool advanceSlot)
+    private void LeavePlaylist(bool advanceSlot)
     {
         _childIndex = -1;
         _shuffleOrder.Clear();
