@@ -1,4 +1,5 @@
 using LorvoTix.Shared.Enums;
+using LorvoTix.Shared.Scheduling;
 
 namespace LorvoTix.Shared.Entities;
 
@@ -51,13 +52,13 @@ public class Device
     /// Bitmask dos dias em que a TV fica <b>em operação</b> (bit <c>1 &lt;&lt; dia-da-semana</c>,
     /// 0 = domingo). Default <c>126</c> = segunda a sábado.
     /// </summary>
-    public int PowerDays { get; set; } = LorvoTix.Shared.Scheduling.PowerSchedule.MondayThroughSaturday;
+    public int PowerDays { get; set; } = PowerSchedule.MondayThroughSaturday;
 
     /// <summary>
     /// Fuso IANA da unidade (ex: <c>America/Sao_Paulo</c>) em que os minutos acima são
     /// interpretados. Inválido → fallback para o fuso padrão.
     /// </summary>
-    public string PowerTimeZoneId { get; set; } = LorvoTix.Shared.Scheduling.PowerSchedule.DefaultTimeZoneId;
+    public string PowerTimeZoneId { get; set; } = PowerSchedule.DefaultTimeZoneId;
 
     public DateTime CreatedAt { get; set; } = DateTime.UtcNow;
     public DateTime UpdatedAt { get; set; } = DateTime.UtcNow;

@@ -1,3 +1,5 @@
+using LorvoTix.Shared.Scheduling;
+
 namespace LorvoTix.Player.Models;
 
 public class PlayerConfig
@@ -13,8 +15,8 @@ public class PlayerConfig
     public bool PowerScheduleEnabled { get; set; }
     public int? PowerOnMinutes { get; set; }
     public int? PowerOffMinutes { get; set; }
-    public int PowerDays { get; set; } = 126;
-    public string PowerTimeZoneId { get; set; } = "America/Sao_Paulo";
+    public int PowerDays { get; set; } = PowerSchedule.MondayThroughSaturday;
+    public string PowerTimeZoneId { get; set; } = PowerSchedule.DefaultTimeZoneId;
     public int SyncIntervalSeconds { get; set; } = 60;
     public int HeartbeatIntervalSeconds { get; set; } = 30;
     public string PlayerVersion { get; set; } = "1.0.17";

@@ -1,4 +1,5 @@
 using LorvoTix.Shared.Enums;
+using LorvoTix.Shared.Scheduling;
 
 namespace LorvoTix.Shared.DTOs.Devices;
 
@@ -21,5 +22,5 @@ public record DeviceDto(
     bool PowerScheduleEnabled = false,
     int? PowerOnMinutes = null,
     int? PowerOffMinutes = null,
-    int PowerDays = 0b1111110,
+    int PowerDays = PowerSchedule.MondayThroughSaturday,
     string? PowerTimeZoneId = null);

@@ -7,7 +7,7 @@ public record UpdateMediaNameRequest(
 );
 
 public record UploadMediaResponse(
-    System.Guid MediaId,
+    Guid MediaId,
     string OriginalFileName,
     MediaType MediaType,
     long SizeBytes,
