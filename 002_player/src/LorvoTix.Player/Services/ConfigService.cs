@@ -10,7 +10,7 @@ public class ConfigService
 {
     private static readonly string ConfigPath = Path.Combine(ConfigDir, "device.json");
 
-    /// <summary>Raiz unica de dados do LorvoTix: %ProgramData%\TelaSync no Windows.</summary>
+    /// <summary>Raiz unica de dados do LorvoTix: %ProgramData%\LorvoTix no Windows.</summary>
     public static string DataRoot
     {
         get

@@ -7,7 +7,7 @@ using LorvoTix.Shared.DTOs.News;
 namespace LorvoTix.Player.Services;
 
 /// <summary>
-/// Cache de notícias no disco (%ProgramData%\TelaSync\news) — espelha mídia e pasta do Wizard.
+/// Cache de notícias no disco (%ProgramData%\LorvoTix\news) — espelha mídia e pasta do Wizard.
 /// Persiste a última grade recebida do backend por tópico; usada como fallback determinístico
 /// quando o backend ainda não tem grade ou falha (mantém "Notícias do dia" na tela).
 /// </summary>

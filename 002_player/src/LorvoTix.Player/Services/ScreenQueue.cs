@@ -22,15 +22,15 @@ sealed class ScreenQueue
     /// quando a playlist está em ordem (aí o índice do filho já é o da ordem).</summary>
     private List<int> _shuffleOrder = [];
     /// <summary>Posição de rodízio de cada playlist um-por-rodada — persistente ENTRE
-    /// passadas do slot, que é justo o que faz um tocar depois do outro (FEAT-11).</summary>
+    /// passadas do slot, que é justo o que faz um tocar depois do outro.</summary>
     private readonly Dictionary<Guid, int> _onePerRoundCursor = new();
 
     /// <summary>Estourar isto sem nada reproduzível é rede ruim ou conteúdo zero — a
     /// fila "ignora" o que falha. O piso cobre playlist de um item só com muitas falhas seguidas.</summary>
     public int SkipLimit => Math.Max(8, FlattenedCount * 2);
 
-    /// <summary>Itens reproduzíveis da grade: 1 por slot simples + os de toda playlist
-    /// (FEAT-11). Base do limite contra grade que não toca nada.</summary>
+    /// <summary>Itens reproduzíveis da grade: 1 por slot simples + os de toda playlist.
+    /// Base do limite contra grade que não toca nada.</summary>
     public int FlattenedCount
     {
         get
@@ -56,7 +56,7 @@ sealed class ScreenQueue
         LeavePlaylist(advanceSlot: false);
     }
 
-    /// <summary>Item a exibir AGORA — o filho certo se o slot for playlist (FEAT-11).</summary>
+    /// <summary>Item a exibir AGORA — o filho certo se o slot for playlist.</summary>
     public LocalMediaItem? CurrentPlayable
     {
         get
@@ -100,7 +100,7 @@ sealed class ScreenQueue
         if (slot.PlaybackMode == PlaylistPlaybackMode.OnePerRound)
         {
             _onePerRoundCursor[slot.MediaId] = GetCursor(slot.MediaId) + 1;
-            NextSlot();                                        // 1 item por rodada do slot (FEAT-11)
+            NextSlot();                                        // 1 item por rodada do slot
             return;
         }
 

@@ -1,7 +1,7 @@
 namespace LorvoTix.Shared.DTOs.DeviceMedia;
 
 /// <summary>
-/// Зміст: Запит на призначення медіафайлу пристроям
+/// Pedido para atribuir mídias aos dispositivos.
 /// </summary>
 public record AssignMediaRequest(
     List<Guid> DeviceIds,

@@ -1,7 +1,7 @@
 namespace LorvoTix.Shared.DTOs.DeviceMedia;
 
 /// <summary>
-/// Зміст: Відповідь з інформацією про оновлені пристрої
+/// Resposta com os dispositivos atualizados.
 /// </summary>
 public record AssignMediaResponse(
     int UpdatedDevices,

@@ -3,7 +3,7 @@ using LorvoTix.Shared.Enums;
 namespace LorvoTix.Shared.DTOs.DeviceMedia;
 
 /// <summary>
-/// Зміст: Елемент контенту на пристрої для синхронізації з сервером
+/// Item de conteúdo de um dispositivo, para a sincronização com o servidor.
 /// </summary>
 public record DeviceContentItemDto(
     Guid Id,

@@ -1,7 +1,7 @@
 namespace LorvoTix.Shared.DTOs.DeviceMedia;
 
 /// <summary>
-/// Зміст: Запит на видалення призначення медіафайлу з пристроїв
+/// Pedido para retirar mídias dos dispositivos.
 /// </summary>
 public record RemoveMediaRequest(
     List<Guid> DeviceIds,

@@ -1,7 +1,7 @@
 namespace LorvoTix.Shared.DTOs.DeviceMedia;
 
 /// <summary>
-/// Зміст: Запит на зміну порядку медіафайлів для пристрою
+/// Pedido para mudar a ordem das mídias de um dispositivo.
 /// </summary>
 public record ReorderDeviceMediaRequest(
     Guid DeviceId,
